@@ -55,7 +55,7 @@ public class MainMenu : MonoBehaviour {
 			frameCount = 0;
 			ninjaSpriteRenderer.sprite = ninjaSprites[currentIndex];
 			currentIndex ++;
-			if(currentIndex == ninjaSprites.Length - 1)
+			if(currentIndex == ninjaSprites.Length)
 			{
 				currentIndex = 0;
 			}

@@ -91,7 +91,7 @@ public class SoundSC : MonoBehaviour {
             frameCount = 0;
             spriteRenderer.sprite = ninjaAnimation[currentIndex];
             currentIndex ++;
-            if(currentIndex == ninjaAnimation.Length - 1)
+            if(currentIndex == ninjaAnimation.Length)
             {
                 currentIndex = 0;
             }
