@@ -19,7 +19,7 @@ namespace UnityEngine {
 			foreach(var body in Live<Rigidbody2D>()) body.Step(dt);
 			Begin();
 			foreach(var b in Live<MonoBehaviour>()) b.Call("Update");
-			foreach(var b in Live<MonoBehaviour>()) b.Resume();
+			foreach(var b in Live<MonoBehaviour>()) b.ResumeCoroutines();
 			Input.key = null;
 			Input.mouseUp = false;
 			if(next != null) { scene = next; next = null; objects.Clear(); scenes[scene](); Begin(); }
@@ -62,7 +62,7 @@ namespace UnityEngine {
 		public bool started;
 		readonly List<IEnumerator> routines = new();
 		public void StartCoroutine(IEnumerator routine) { if(routine.MoveNext()) routines.Add(routine); }
-		public void Resume()
+		internal void ResumeCoroutines()
 		{
 			foreach(var r in routines.ToList())
 				if(!(r.Current is WaitForSeconds w && Time.now < w.end - 1e-6) && !r.MoveNext()) routines.Remove(r);
