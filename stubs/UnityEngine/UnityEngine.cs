@@ -10,25 +10,22 @@ namespace UnityEngine {
 
 		public static List<T> Live<T>() => objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<T>()).ToList();
 
-		// One frame of 1/60 s; a pending scene load is applied at its end.
+		// One frame of 1/60 s; a pending scene load is applied at its end, and the new scene's scripts get Awake and Start.
 		public static void Step()
 		{
 			float dt = Time.timeScale / 60;
 			Time.now += dt;
 			Microphone.Record(735);
 			foreach(var body in Live<Rigidbody2D>()) body.Step(dt);
-			Begin();
 			foreach(var b in Live<MonoBehaviour>()) b.Call("Update");
 			foreach(var b in Live<MonoBehaviour>()) b.ResumeCoroutines();
 			Input.key = null;
 			Input.mouseUp = false;
-			if(next != null) { scene = next; next = null; objects.Clear(); scenes[scene](); Begin(); }
-		}
-
-		// Awake and Start, once, before a script's first Update.
-		static void Begin()
-		{
-			foreach(var b in Live<MonoBehaviour>().Where(b => !b.started)) { b.started = true; b.Call("Awake"); b.Call("Start"); }
+			if(next != null)
+			{
+				scene = next; next = null; objects.Clear(); scenes[scene]();
+				foreach(var b in Live<MonoBehaviour>()) { b.Call("Awake"); b.Call("Start"); }
+			}
 		}
 	}
 
@@ -59,7 +56,6 @@ namespace UnityEngine {
 	}
 
 	public class MonoBehaviour : Component {
-		public bool started;
 		readonly List<IEnumerator> routines = new();
 		public void StartCoroutine(IEnumerator routine) { if(routine.MoveNext()) routines.Add(routine); }
 		internal void ResumeCoroutines()
