@@ -57,8 +57,8 @@ public class SoundSC : MonoBehaviour {
 		// GetOutputData.
 		audioSource.clip = Microphone.Start(null,true,300,44100);
 		// Blocks until the microphone has written a sample, so playback never starts on an empty
-		// clip.
-		while (!(Microphone.GetPosition(null) > 0)){}
+		// clip; with no microphone there is no clip to wait for.
+		while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 		audioSource.Play();
 
 		callIntert();
@@ -112,7 +112,7 @@ public class SoundSC : MonoBehaviour {
 		{
 			timeSinceRestart = Time.time;
 			audioSource.clip = Microphone.Start(null,true,300,44100);
-			while (!(Microphone.GetPosition(null) > 0)){}
+			while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 			audioSource.Play();
 		}
 
@@ -171,7 +171,7 @@ public class SoundSC : MonoBehaviour {
 	public void Resume()
 	{
 		audioSource.clip = Microphone.Start(null,true,300,44100);
-		while (!(Microphone.GetPosition(null) > 0)){}
+		while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 		audioSource.Play();
 		ingameScoreText.gameObject.SetActive(true);
 		Time.timeScale = 1f;
@@ -189,7 +189,7 @@ public class SoundSC : MonoBehaviour {
 	public void Retry()
 	{
 		audioSource.clip = Microphone.Start(null,true,300,44100);
-		while (!(Microphone.GetPosition(null) > 0)){}
+		while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 		audioSource.Play();
 		Time.timeScale = 1f;
 		StartCoroutine(StartAfterDelay(1));
@@ -198,7 +198,7 @@ public class SoundSC : MonoBehaviour {
 	public void Retryoo()
 	{
 		audioSource.clip = Microphone.Start(null,true,300,44100);
-		while (!(Microphone.GetPosition(null) > 0)){}
+		while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 		audioSource.Play();
 	}
 
@@ -250,6 +250,7 @@ public class SoundSC : MonoBehaviour {
 	public void callIntert ()
 	{
 		string shiftIDString = "YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID";
+		if (interstitial != null) interstitial.Destroy();
 		interstitial = new InterstitialAd(shiftIDString);
 		AdRequest request = new AdRequest.Builder().Build();
 		interstitial.OnAdLoaded += HandleInterstitialLoaded;

@@ -16,7 +16,9 @@ public class GameTests {
 		using var game = Process.Start(start);
 		game.StandardInput.Write(commands.Replace(';', '\n'));
 		game.StandardInput.Close();
-		return game.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+		var output = game.StandardOutput.ReadToEndAsync();
+		if(!game.WaitForExit(20000)) game.Kill();
+		return output.Result.Split('\n', StringSplitOptions.RemoveEmptyEntries);
 	}
 
 	static string Field(string line, string name) => line.Split(' ').First(w => w.StartsWith(name + "=")).Substring(name.Length + 1);
@@ -67,12 +69,14 @@ public class GameTests {
 		Assert.Equal(new[] { "(0.00,0.00)", "(0.00,0.00)", "(5.00,0.00)", "(0.00,0.00)" }, Fields(lines, "v").Take(4));
 		Assert.StartsWith("(5.00,4.", Fields(lines, "v")[4]);
 		Assert.Equal(new[] { "0.2", "1", "0.01" }, Fields(lines, "slider").TakeLast(3));
+		// Without a microphone the game still runs, and the player stands.
+		Assert.Contains("v=(0.00,0.00) loudness=0.0", Run("tap;PausePressed;Resume;wait 5").Last());
 	}
 
 	[Fact]
 	public void RunAnimationShowsEverySpriteAndTheMicrophoneRestarts()
 	{
-		var lines = Run("tap;wait 10;wait 10;wait 10;wait 10;wait 10;wait 17960;Retryoo");
+		var lines = Run("tap;wait 10;wait 10;wait 10;wait 10;wait 10;wait 17960;Retryoo", (1, 0));
 		Assert.Equal(new[] { "run1", "run2", "run3", "run4", "run1" }, Fields(lines, "sprite").Skip(1).Take(5));
 		Assert.Equal(3, lines.Count(l => l == "sound: microphone"));
 	}

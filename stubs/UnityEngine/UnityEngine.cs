@@ -128,30 +128,32 @@ namespace UnityEngine {
 	public class AudioSource : Component {
 		public AudioClip clip;
 		bool playing;
-		public void Play() { playing = true; Console.WriteLine("sound: " + clip.name); }
+		public void Play() { playing = clip != null; if(playing) Console.WriteLine("sound: " + clip.name); }
 		public void PlayOneShot(AudioClip clip) => Console.WriteLine("sound: " + clip.name);
 		public void GetOutputData(float[] samples, int channel)
 		{
 			for(int i = 0; i < samples.Length; i++)
 			{
-				int j = clip.position - samples.Length + i;
+				int j = playing ? clip.position - samples.Length + i : -1;
 				samples[i] = playing && j >= 0 ? clip.samples[j % clip.samples.Length] : 0;
 			}
 		}
 	}
 
-	// Records from input (44.1 kHz samples) into the latest started clip, going on where it left off.
+	// Records from input (44.1 kHz samples) into the latest started clip, going on where it left off;
+	// with no input there is no microphone and Start gives no clip.
 	public static class Microphone {
-		public static float[] input = new float[0];
+		public static float[] input;
 		static int read;
 		static AudioClip clip;
 		public static AudioClip Start(string device, bool loop, int seconds, int frequency)
 		{
+			if(input == null) return null;
 			clip = new AudioClip { name = "microphone", samples = new float[seconds * frequency] };
 			Record(1);
 			return clip;
 		}
-		public static int GetPosition(string device) => clip.position % clip.samples.Length;
+		public static int GetPosition(string device) => clip == null ? 0 : clip.position % clip.samples.Length;
 		public static void Record(int count)
 		{
 			for(int i = 0; clip != null && i < count; i++) clip.samples[clip.position++ % clip.samples.Length] = read < input.Length ? input[read++] : 0;
