@@ -135,7 +135,7 @@ namespace UnityEngine {
 			for(int i = 0; i < samples.Length; i++)
 			{
 				int j = playing ? clip.position - samples.Length + i : -1;
-				samples[i] = playing && j >= 0 ? clip.samples[j % clip.samples.Length] : 0;
+				samples[i] = j >= 0 ? clip.samples[j % clip.samples.Length] : 0;
 			}
 		}
 	}
