@@ -61,7 +61,7 @@ public class SoundSC : MonoBehaviour {
 		while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 		audioSource.Play();
 
-		callIntert();
+		RequestInterstitial();
 	}
 
 	void Awake () 
@@ -247,11 +247,11 @@ public class SoundSC : MonoBehaviour {
 
 
 
-	public void callIntert ()
+	public void RequestInterstitial ()
 	{
-		string shiftIDString = "YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID";
+		string adUnitId = "YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID";
 		if (interstitial != null) interstitial.Destroy();
-		interstitial = new InterstitialAd(shiftIDString);
+		interstitial = new InterstitialAd(adUnitId);
 		AdRequest request = new AdRequest.Builder().Build();
 		interstitial.OnAdLoaded += HandleInterstitialLoaded;
 		interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
@@ -278,13 +278,13 @@ public class SoundSC : MonoBehaviour {
 		{
 			print("Interstitial is not ready yet.");
 			// Nothing is shown this time; a new load is requested.
-			callIntert();
+			RequestInterstitial();
 		}
 	}
 	public void HandleOnAdClosed (object sender, System.EventArgs args)
 	{
 		// An interstitial shows once, so the next one is loaded on close.
-		callIntert();
+		RequestInterstitial();
 	}
 	public void HandleOnAdLeavingApplication (object sender, System.EventArgs args)
 	{
