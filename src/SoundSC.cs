@@ -36,7 +36,7 @@ public class SoundSC : MonoBehaviour {
 	public float sensitivity = 100;
 	Slider sensitivitySlider;
 
-	float timeSinceRestart = -0.75f;
+	float restartTime = -0.75f;
 	bool checkOnce = true;
 
 	public AudioSource buttonAudioSource;
@@ -50,9 +50,8 @@ public class SoundSC : MonoBehaviour {
 		highScore = PlayerPrefs.GetInt("HighScore", 0);
 		spriteRenderer = transform.GetComponent<SpriteRenderer>();
 		rb = transform.GetComponent<Rigidbody2D>();
-		timeSinceRestart = Time.time;
+		restartTime = Time.time;
 
-		timeSinceRestart = Time.time;
 		// Loops a 300 s, 44.1 kHz recording from the default microphone; its playback feeds
 		// GetOutputData.
 		audioSource.clip = Microphone.Start(null,true,300,44100);
@@ -108,9 +107,9 @@ public class SoundSC : MonoBehaviour {
 		Animate();
 
 		// Restarts recording every 300 s, the length of the looping clip.
-		if(Time.time - timeSinceRestart > 300f)
+		if(Time.time - restartTime > 300f)
 		{
-			timeSinceRestart = Time.time;
+			restartTime = Time.time;
 			audioSource.clip = Microphone.Start(null,true,300,44100);
 			while (audioSource.clip != null && !(Microphone.GetPosition(null) > 0)){}
 			audioSource.Play();
