@@ -124,18 +124,18 @@ public class SoundSC : MonoBehaviour {
 
 		
 		// At slider 0.5, loudness above 6 runs and 20 or more jumps.
-		float levelPart = 1/sensitivitySlider.value*3;
-		float level = 1/sensitivitySlider.value*10;
+		float runThreshold = 1/sensitivitySlider.value*3;
+		float jumpThreshold = 1/sensitivitySlider.value*10;
 
-		if(loudness > levelPart && loudness < level)
+		if(loudness > runThreshold && loudness < jumpThreshold)
 		{
 			rb.velocity = new Vector2(5f, rb.velocity.y);
 		}
-		else if(loudness >= level && rb.velocity.y == 0)
+		else if(loudness >= jumpThreshold && rb.velocity.y == 0)
 		{
 			rb.velocity = new Vector2(5f, loudness/3);
 		}
-		else if(loudness > levelPart )
+		else if(loudness > runThreshold )
 		{
 			rb.velocity = new Vector2(5f, rb.velocity.y);
 		}
