@@ -260,7 +260,7 @@ public class SoundSC : MonoBehaviour {
 	} 
 	private void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs e)
 	{
-		print("Inter failed to leod");
+		print("Inter failed to load");
 	}
 	private void HandleInterstitialLoaded(object sender, System.EventArgs e)
 	{
