@@ -79,7 +79,7 @@ public class SoundSC : MonoBehaviour {
 		{
 			sum += Mathf.Abs(s);
 		}
-		return sum/256;
+		return sum/data.Length;
 	}
 
     void Animate()
