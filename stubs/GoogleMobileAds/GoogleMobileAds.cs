@@ -14,7 +14,7 @@ namespace GoogleMobileAds.Api {
 		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 		public void LoadAd(AdRequest request) { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
 		public bool IsLoaded() => loaded;
-		public void Destroy() { loaded = false; OnAdLoaded = OnAdClosed = OnAdLeavingApplication = null; OnAdFailedToLoad = null; }
+		public void Destroy() => loaded = false;
 		public void Show() { loaded = false; Console.WriteLine("interstitial shown: " + adUnitId); OnAdClosed?.Invoke(this, EventArgs.Empty); }
 	}
 }

@@ -153,7 +153,7 @@ namespace UnityEngine {
 			Record(1);
 			return clip;
 		}
-		public static int GetPosition(string device) => clip == null ? 0 : clip.position % clip.samples.Length;
+		public static int GetPosition(string device) => clip.position % clip.samples.Length;
 		public static void Record(int count)
 		{
 			for(int i = 0; clip != null && i < count; i++) clip.samples[clip.position++ % clip.samples.Length] = read < input.Length ? input[read++] : 0;
